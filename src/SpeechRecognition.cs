@@ -54,6 +54,21 @@ namespace SpeechRecognitionLib {
 			m_ConnectionPointContainer = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)obj;
 		}
 
+		/// <summary>
+		/// Unadvises every sink helper and releases the connection point; before Init has run both
+		/// are null and it does nothing.
+		/// </summary>
+		public void Finalize() {
+			if (m_ConnectionPoint == null) {
+				return;
+			}
+			foreach (_DSpeechRecognitionEvents_SinkHelper sink in m_aEventSinkHelpers) {
+				m_ConnectionPoint.Unadvise(sink.m_dwCookie);
+			}
+			Marshal.ReleaseComObject(m_ConnectionPoint);
+			m_ConnectionPoint = null;
+		}
+
 		public void Dispose() {
 			Finalize();
 			// Suppressing finalization after the explicit cleanup keeps the finalizer from running
@@ -189,6 +204,46 @@ namespace SpeechRecognitionLib {
 
 		[DispId(15), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
 		void SetSelectedOutputWaveFormat(int index);
+	}
+
+	#endregion
+
+	#region _DSpeechRecognitionEvents Interface
+
+	/// <summary>
+	/// The control's outgoing dispinterface; it has no members, so the control raises no events.
+	/// </summary>
+	[ComImport]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable)]
+	[Guid("293C9CCC-4A96-448B-AB8A-E7475519A3D7")]
+	public interface _DSpeechRecognitionEvents {
+	}
+
+	#endregion
+
+	#region _DSpeechRecognitionEvents_Event Interface
+
+	/// <summary>
+	/// ComEventInterface joins the source interface to the event provider that connects to it.
+	/// </summary>
+	[ComEventInterface(typeof(_DSpeechRecognitionEvents), typeof(_DSpeechRecognitionEvents_EventProvider))]
+	[TypeLibType(TypeLibTypeFlags.FHidden)]
+	public interface _DSpeechRecognitionEvents_Event {
+	}
+
+	#endregion
+
+	#region SpeechRecognition CoClass Interface
+
+	/// <summary>
+	/// The name callers create the control by; CoClass makes new SpeechRecognition() create a
+	/// SpeechRecognitionClass.
+	/// </summary>
+	[ComImport]
+	[CoClass(typeof(SpeechRecognitionClass))]
+	[Guid("97129EBE-6F25-4D48-932E-A8396CC75359")]
+	public interface SpeechRecognition : _DSpeechRecognition, _DSpeechRecognitionEvents_Event {
 	}
 
 	#endregion
