@@ -33,17 +33,15 @@ namespace SpeechRecognitionLib {
 		private System.Runtime.InteropServices.ComTypes.IConnectionPoint m_ConnectionPoint;
 
 		private void Init() {
-			System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = null;
 			// Guid(byte[]) needs exactly 16 bytes and reads the first three groups little-endian,
 			// so reordering bytes changes the identifier. It names the outgoing interface whose
 			// connection point is looked up.
-			System.Guid tmp = new System.Guid(new byte[] { 0xCC, 0x9C, 0x3C, 0x29, 0x96,
+			System.Guid eventsInterfaceId = new System.Guid(new byte[] { 0xCC, 0x9C, 0x3C, 0x29, 0x96,
 			0x4A, 0x8B, 0x44, 0xAB, 0x8A, 0xE7, 0x47,
 			0x55, 0x19, 0xA3, 0xD7 });
 			// A failing result from FindConnectionPoint is raised as an exception, so a control
 			// without this source interface stops Init here.
-			m_ConnectionPointContainer.FindConnectionPoint(ref tmp, out pCP);
-			m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)pCP;
+			m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out m_ConnectionPoint);
 			// The constructor does not call Init, so the connection point and the sink list stay
 			// null until Init has run.
 			m_aEventSinkHelpers = new System.Collections.ArrayList();
